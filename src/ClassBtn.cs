@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ClassBtn : MonoBehaviour
+{
+    public int classNumber;
+
+    public void UpdateActiveGrade()
+    {
+        PlayerPrefs.SetInt("lormelin_pxjr_prof_global_activeClass", classNumber);
+    }
+}

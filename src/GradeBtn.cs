@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GradeBtn : MonoBehaviour
+{
+    public int grade;
+
+    public void UpdateActiveGrade()
+    {
+        PlayerPrefs.SetInt(GameUtility.PlayerPrefKeyGlobal + "activeGrade", grade);
+    }
+}
