@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Bot;
 using Challenges.Scripts;
-using CodeEditorScripts;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;

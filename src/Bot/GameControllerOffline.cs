@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Challenges.Scripts;
-using GameUtility;
+using static GameUtility;
 
 
 namespace Bot

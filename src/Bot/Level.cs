@@ -1,4 +1,3 @@
-using PPD;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
