@@ -69,7 +69,6 @@ public static class Start
     public static Login LoginScene()
     {
         Ui<LoginChecker>("LoginChecker").shouldBeLoggedIn = false;
-        Ui<XtraMenuScript>("XtraMenu");
         var form = Ui("Login", null, false);
         var login = form.AddComponent<Login>();
         login.loginInput = Ui<TMP_InputField>("Email", form.transform);
@@ -88,7 +87,6 @@ public static class Start
     public static HomeScript MainMenu()
     {
         Ui<LoginChecker>("LoginChecker").shouldBeLoggedIn = true;
-        Ui<XtraMenuScript>("XtraMenu");
         var menu = Ui("Home", null, false);
         var home = menu.AddComponent<HomeScript>();
         home.logOutMoved = Window("Modal (Logout moved)", menu.transform);

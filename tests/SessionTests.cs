@@ -62,7 +62,7 @@ public class SessionTests
         LoginScene();
         Assert.True(RunUntil(() => World.Scene == "MainMenuScene", 5));
         World.Settle();
-        GameObject.Find("XtraMenu").GetComponent<XtraMenuScript>().LogOut();
+        GameObject.Find("Settings_Help/Menu").GetComponent<XtraMenuScript>().LogOut();
         Frame();
         Assert.Equal("LoginScene", World.Scene);
         Assert.Equal("Vous avez été déconnecté.", World.Notice);
