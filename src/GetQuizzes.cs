@@ -30,7 +30,7 @@ public class GetQuizzes : MonoBehaviour
             go.transform.Find("Title").GetComponent<Text>().text = quiz.Value["name"];
             go.GetComponent<Button>().onClick.AddListener(() =>
             {
-                PlayerPrefs.SetInt(GameUtility.PlayerPrefKeyQuiz + "level", quiz.Value["id"]);
+                PlayerPrefs.SetInt(GameUtility.PlayerPrefKeyGlobal + "loadQuiz", quiz.Value["id"]);
                 PlayerPrefs.SetString(GameUtility.PlayerPrefKeyQuiz + "title", quiz.Value["name"]);
 
                 SceneManager.LoadScene("QuizScene");

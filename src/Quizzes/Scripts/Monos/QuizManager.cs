@@ -321,12 +321,12 @@ namespace Quizzes.Scripts.Monos
 
             Data.Fetch(this, quizId, data =>
             {
+                _isRandom = PlayerPrefs.GetInt("lormelin_pxjr_prof_quiz_isRandom") == 1;
                 HandleFetchedData(data);
                 tcs.SetResult(true);
             });
 
             await tcs.Task;
-            _isRandom = PlayerPrefs.GetInt("lormelin_pxjr_prof_quiz_isRandom") == 1;
             quizEvents.UpdateQuizUI?.Invoke();
         }
 

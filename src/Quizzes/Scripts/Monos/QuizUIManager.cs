@@ -241,15 +241,15 @@ namespace Quizzes.Scripts.Monos
 				case ResolutionScreenType.Correct:
 					uiElements.ResolutionBg.color = quizParameters.CorrectBgColor;
 					uiElements.ResolutionStateInfoText.text = "CORRECT !";
-					// A correct answer shows the score string passed in, while an incorrect one
-					// clears it.
+					// Both outcomes show the message passed in: the points, or the extra info of a
+					// question that must be answered right.
 					uiElements.FinalScoreText.text = score;
 					uiElements.DoneButton.SetActive(false);
 					break;
 				case ResolutionScreenType.Incorrect:
 					uiElements.ResolutionBg.color = quizParameters.IncorrectBgColor;
 					uiElements.ResolutionStateInfoText.text = "INCORRECT !";
-					uiElements.FinalScoreText.text = "";
+					uiElements.FinalScoreText.text = score;
 					uiElements.DoneButton.SetActive(false);
 					break;
 				case ResolutionScreenType.Finished:
