@@ -98,6 +98,8 @@ public class Api
         });
         app.MapPost("/scratch/upload", Upload);
 
+        // An unknown short code is answered without a video, which the QR readers read as an invalid code.
+        app.MapGet("/verify_qr_video/{code}", (string code) => Json(At("verify_qr_video/" + code) ?? new JsonObject()));
         app.MapGet("/media/{name}", (string name) =>
             _doc["media"]?[name] is JsonValue v ? Results.Text(v.ToString(), "text/plain") : Results.NotFound());
         app.MapGet("/files/{id:int}/{name}", (int id) =>
