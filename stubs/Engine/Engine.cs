@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: the player loop the host drives (Engine), lifecycle messages, Time, Input and KeyCode.
+// Stand-in of the Unity engine: the player loop the host drives (Engine), lifecycle and mouse messages, Time, Input and KeyCode.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -54,6 +54,7 @@ namespace UnityEngine
             _time += TimeStep;
             Input.BeginFrame();
             RunStarts();
+            SendMouseEvents();
             ForEachLive(mb => mb.started, "Update");
             RunInvokes();
             _context.Pump();
@@ -263,6 +264,19 @@ namespace UnityEngine
                 foreach (var mb in todo)
                     if (!mb.started && mb.onEnableCalled && !mb.destroyed) { mb.started = true; CallMessage(mb, "Start"); }
             }
+        }
+
+        // A press of the left button sends OnMouseDown to the scripts of the first live 2D collider under the mouse
+        // (screen and world coordinates are the same here: there is no camera).
+        static void SendMouseEvents()
+        {
+            if (!Input.GetMouseButtonDown(0)) return;
+            foreach (var g in World.ToArray())
+                if (g.Live && g.comps.Find(c => c is Collider2D col && col.enabled && col.OverlapPoint(Input.mousePosition)) != null)
+                {
+                    foreach (var c in g.comps.ToArray()) if (c is MonoBehaviour mb && mb.onEnableCalled && !mb.destroyed) CallMessage(mb, "OnMouseDown");
+                    return;
+                }
         }
 
         static void TickComponents()

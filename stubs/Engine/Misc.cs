@@ -183,6 +183,13 @@ namespace UnityEngine
         internal Vector2 Center => transform.TransformPoint(offset);
         internal Vector2 Scale { get { var s = transform.lossyScale; return new Vector2(Math.Abs(s.x), Math.Abs(s.y)); } }
 
+        public bool OverlapPoint(Vector2 point)
+        {
+            var d = point - Center;
+            if (this is CircleCollider2D c) return d.magnitude <= c.WorldRadius;
+            return this is BoxCollider2D b && Math.Abs(d.x) <= b.HalfSize.x && Math.Abs(d.y) <= b.HalfSize.y;
+        }
+
         public bool IsTouching(Collider2D other)
         {
             if (!this || !other || !isActiveAndEnabled || !other.isActiveAndEnabled) return false;
