@@ -26,18 +26,11 @@ public class LormelinApi : MonoBehaviour
     public IEnumerator GetData(string endpoint, Action<JSONNode> callback, bool debug = false,
         bool logOutIfUnauthorized = true, bool showLoading = true)
     {
-        using var request = UnityWebRequest.Get(ApiUrl + endpoint);
-        request.SetRequestHeader("Authorization", "Bearer " + Token);
+        using var request = Authorized(UnityWebRequest.Get(ApiUrl + endpoint));
         yield return request.SendWebRequest();
 
-        if (debug)
-            Debug.Log("GET " + endpoint + " (" + request.responseCode + "): " + request.downloadHandler.text);
-
-        if (request.responseCode == 401 && logOutIfUnauthorized)
-        {
-            LogOut("GET " + endpoint + " : jeton refusé");
+        if (Rejected(request, "GET " + endpoint, debug, logOutIfUnauthorized))
             yield break;
-        }
 
         JSONNode data = null;
         if (request.result == UnityWebRequest.Result.Success)
@@ -65,19 +58,12 @@ public class LormelinApi : MonoBehaviour
     public IEnumerator PostData(string endpoint, Action<bool> callback, bool debug = false,
         bool logOutIfUnauthorized = true, JSONObject data = null)
     {
-        using var request = UnityWebRequest.Post(ApiUrl + endpoint, (data ?? new JSONObject()).ToString(),
-            "application/json");
-        request.SetRequestHeader("Authorization", "Bearer " + Token);
+        using var request = Authorized(UnityWebRequest.Post(ApiUrl + endpoint, (data ?? new JSONObject()).ToString(),
+            "application/json"));
         yield return request.SendWebRequest();
 
-        if (debug)
-            Debug.Log("POST " + endpoint + " (" + request.responseCode + "): " + request.downloadHandler.text);
-
-        if (request.responseCode == 401 && logOutIfUnauthorized)
-        {
-            LogOut("POST " + endpoint + " : jeton refusé");
+        if (Rejected(request, "POST " + endpoint, debug, logOutIfUnauthorized))
             yield break;
-        }
 
         var success = request.result == UnityWebRequest.Result.Success;
         if (success)
@@ -173,6 +159,25 @@ public class LormelinApi : MonoBehaviour
 
         _comparedVersion = _newestVersion;
         UpdateManager.Instance.CompareVersions(_newestVersion);
+    }
+
+    private static UnityWebRequest Authorized(UnityWebRequest request)
+    {
+        request.SetRequestHeader("Authorization", "Bearer " + Token);
+        return request;
+    }
+
+    // Logs the answer when asked; a rejected token (401) logs out unless the caller handles it itself.
+    private static bool Rejected(UnityWebRequest request, string label, bool debug, bool logOutIfUnauthorized)
+    {
+        if (debug)
+            Debug.Log(label + " (" + request.responseCode + "): " + request.downloadHandler.text);
+
+        if (request.responseCode != 401 || !logOutIfUnauthorized)
+            return false;
+
+        LogOut(label + " : jeton refusé");
+        return true;
     }
 
     private void ReadVersion(JSONNode answer)
