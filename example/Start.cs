@@ -59,9 +59,10 @@ public static class Start
         var canvas = Ui("Canvas", settings.transform).transform;
         var loading = Ui("Loading_lormelin", canvas, false).transform;
         Label("Text", loading);
-        Ui("Retry", loading, false);
         var quit = Window("Modal (Quit)", canvas);
-        Button("Yes", quit.transform, Ui<XtraMenuScript>("Menu", settings.transform), nameof(XtraMenuScript.QuitTheGame));
+        var menu = Ui<XtraMenuScript>("Menu", settings.transform);
+        Button("Yes", quit.transform, menu, nameof(XtraMenuScript.QuitTheGame));
+        Button("Retry", loading, menu, nameof(XtraMenuScript.ReloadScene)).gameObject.SetActive(false);
         var notification = Ui<Image>("Notification", canvas, false).transform;
         Label("Text", notification);
     }

@@ -49,17 +49,16 @@ public class CompetitionSelectScript : MonoBehaviour
         LoadingScript.Loading("Chargement des élèves...", this);
         _activeGrade = PlayerPrefs.GetInt("lormelin_pxjr_prof_global_activeGrade");
 
-        foreach (Transform child in contentHolder)
-        {
-            if (child.name == "empty") continue;
-            Destroy(child.gameObject);
-        }
-
         yield return GameManager.Instance.lormelinApi.GetData("students/" + _activeGrade, HandleStudentsList, false, true);
     }
 
     private void HandleStudentsList(JSONNode data)
     {
+        foreach (Transform child in contentHolder)
+        {
+            if (child.name == "empty") continue;
+            Destroy(child.gameObject);
+        }
         if (data.Count == 0)
         {
             contentHolder.Find("empty").gameObject.SetActive(true);

@@ -2,8 +2,8 @@
  * Lists students for the chosen grade and class. Start reads the teacher's comma-separated grades
  * from PlayerPrefs, hides grade toggles that are not in that list and switches on the toggle of
  * the active grade. It then stores the grade and class 1 back and loads the list. GetStudentsList
- * clears every row except the one named empty and requests students by grade and class.
- * HandleStudentsList builds a StudentElement per entry, or shows the empty row.
+ * requests students by grade and class. HandleStudentsList clears every row except the one named
+ * empty, then builds a StudentElement per entry, or shows the empty row.
  */
 using System.Collections;
 using System.Linq;
@@ -81,21 +81,21 @@ public class StudentsListScript : MonoBehaviour
     private IEnumerator GetStudentsList()
     {
         LoadingScript.Loading("Chargement des élèves...",this);
-        foreach (Transform child in contentHolder)
-        {
-            // The empty marker is a fixed child of the content holder; it is kept so
-            // HandleStudentsList can find it.
-            if (child.name != "empty")
-            {
-                Destroy(child.gameObject);
-            }
-        }
         // The path gives grade then class, for example students/3/1.
         yield return GameManager.Instance.lormelinApi.GetData("students/" + _activeGrade+"/"+_activeClass, HandleStudentsList, false, true, true);
     }
 
     private void HandleStudentsList( JSONNode data)
     {
+        foreach (Transform child in contentHolder)
+        {
+            // The empty marker is a fixed child of the content holder and is kept. The rows go
+            // only when an answer comes, so the last answer alone fills the list.
+            if (child.name != "empty")
+            {
+                Destroy(child.gameObject);
+            }
+        }
         if (data.Count == 0)
         {
             contentHolder.Find("empty").gameObject.SetActive(true);

@@ -297,9 +297,13 @@ public class BotTests
             Assert.Equal((colour, colour), (Colour("Modal/Panel/BackingColor"), Colour(M + "/Cap")));
             if (o == "") Assert.Equal((false, true, Grey), (cards[1].GetComponent<LeanButton>().interactable, cards[1].Find("Cap/Lock").gameObject.activeSelf, cards[1].Find("Cap").GetComponent<Image>().color));
             Click(M);
+            Click(M);
             Assert.Equal((true, text), (On("Modal"), Text("Modal/Panel/Text")));
             Click("Modal/Panel/Play");
             Assert.Equal(($"PxBotJrGame{o}Scene", id, 0), (World.Scene, G.currentMissionData.MissionId, G.currentMissionLevelIndex));
+            G.PreviousScene();
+            Engine.Frame();
+            Assert.Equal($"PxBotJrProductionsList{o}Screen", World.Scene);
         }
     }
 

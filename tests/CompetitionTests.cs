@@ -82,7 +82,7 @@ public class CompetitionTests
     {
         using var world = new World("CompetitionSelectScene");
         CompetitionSelectScript select = null;
-        Engine.Build(() =>
+        void Page() => Engine.Build(() =>
         {
             select = Ui<CompetitionSelectScript>("Select");
             select.gradesContainer = Ui("Grades").transform;
@@ -91,6 +91,7 @@ public class CompetitionTests
             var row = select.studentPrefab = Prefab<CompetitionStudentButton>("Student", "Name", "Grade");
             Toggle("Toggle", row.transform, row.GetComponent<CompetitionStudentButton>(), "ActivateStudent", "DeactivateStudent");
         });
+        Page();
         Settle();
         Transform Row(int i) => Rows(select.contentHolder)[i];
         Equal(new[] { "Léa Petit", "CP A", "Hugo Moreau" }, new[] { Tmp(Row(0), "Name"), Tmp(Row(0), "Grade"), Tmp(Row(1), "Name") });
@@ -109,6 +110,11 @@ public class CompetitionTests
         Settle();
         Equal(2, GetInt(K + "activeGrade"));
         Equal("Inès Robert", Tmp(Row(0), "Name"));
+        GameManager.ReloadScene();
+        Engine.Frame();
+        Page();
+        Settle();
+        Equal(2, Rows(select.contentHolder).Length);
     }
 
     [Fact]

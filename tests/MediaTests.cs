@@ -255,9 +255,10 @@ public class MediaTests
         for (int i = 0; i < 4; i++)
         {
             order += Info;
-            if (i < 3) Pick(0);
+            if (i != 1) Pick(0);
             Assert.True(Engine.RunUntil(() => Dot(i) != Color.white, 1.2f));
-            Assert.Equal(i < 3 ? Color.green : Color.red, Dot(i));
+            Assert.Equal(i != 1 ? Color.green : Color.red, Dot(i));
+            if (i == 1) Assert.Equal("INCORRECT ! ", Result);
             Engine.RunFor(1.05f);
         }
         Assert.Equal("ABCD", string.Concat(order.OrderBy(c => c)));

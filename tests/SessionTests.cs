@@ -198,6 +198,7 @@ public class SessionTests
         using var world = new World();
         var text = World.Canvas.Find("Loading_lormelin/Text").GetComponent<TextMeshProUGUI>();
         var retry = World.Canvas.Find("Loading_lormelin/Retry").gameObject;
+        Build(() => Start.Ui("Page"));
         LoadingScript.Loading("Patience", GameManager.Instance);
         RunFor(29.9f);
         Assert.True(World.Loading && !retry.activeSelf);
@@ -205,6 +206,9 @@ public class SessionTests
         RunFor(0.2f);
         Assert.Equal(("Erreur de chargement", Color.red), (text.text, text.color));
         Assert.True(retry.activeSelf);
+        Pointer.Click(retry);
+        Frame();
+        Assert.Null(GameObject.Find("Page"));
         LoadingScript.StopLoading();
         Assert.False(World.Loading);
         LoadingScript.Loading("Patience", GameManager.Instance);

@@ -92,6 +92,10 @@ public class StudentsTests
         Settle();
         Empty(Rows(content));
         True(Shown(content, "empty"));
+
+        GameManager.ReloadScene();
+        Engine.Frame();
+        Equal(new[] { "Inès Robert", "Noah Simon" }, Names(Students().contentHolder));
     }
 
     [Fact]

@@ -68,6 +68,7 @@ namespace Bot
             GetComponent<LeanButton>().OnClick.AddListener(delegate
             {
                 modal.transform.Find("Panel/Text").GetComponent<Text>().text = $"{missionName} \n\n{missionDesc}";
+                modal.transform.Find("Panel/Play").GetComponent<LeanButton>().OnClick.RemoveAllListeners();
                 modal.transform.Find("Panel/Play").GetComponent<LeanButton>().OnClick.AddListener(
                     delegate
                     {

@@ -192,9 +192,8 @@ namespace Quizzes.Scripts.Monos
                 _finishedQuestions.Add(_currentQuestionIndex);
                 int add = _data.questions[_currentQuestionIndex].addScore;
                 UpdateScore(isCorrect ? add : 0);
-                // Points go only to correct answers, but the "+N" message appears whenever the
-                // question is worth points.
-                infoMessage = add > 0 ? "+" + add : "";
+                // Points and the "+N" message go only to correct answers.
+                infoMessage = isCorrect && add > 0 ? "+" + add : "";
             }
 
             // Finished overrides Correct and Incorrect once the last question has been recorded,
