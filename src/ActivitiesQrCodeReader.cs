@@ -61,7 +61,7 @@ public class ActivitiesQrCodeReader : MonoBehaviour
     // This method is called every frame to update the camera's properties based on the current configurations
     private void UpdateCameraRendering()
     {
-        if (!_cameraInitialized) SetUpCamera();
+        if (!_cameraInitialized && scanZone.rect is { width: > 0, height: > 0 }) SetUpCamera();
 
         if (_webCamTexture == null)
         {
@@ -155,5 +155,11 @@ public class ActivitiesQrCodeReader : MonoBehaviour
         PlayerPrefs.SetInt("lormelin_pxjr_prof_global_loadQuiz", 0);
         PlayerPrefs.SetInt("lormelin_pxjr_prof_global_competitionVideoId", 0);
         GameManager.Instance.LoadScene("VideoScene");
+    }
+
+    // Leaving the scan scene, by a scanned code or otherwise, releases the camera.
+    private void OnDestroy()
+    {
+        if (_webCamTexture != null) _webCamTexture.Stop();
     }
 }

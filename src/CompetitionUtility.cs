@@ -21,6 +21,11 @@ public static class CompetitionUtility
         yield return GameManager.Instance.lormelinApi.PostData("scratch/done", response =>
         {
             Debug.Log(response);
+            if (!response)
+            {
+                LoadingScript.LoadingError();
+                return;
+            }
             LoadingScript.StopLoading();
             GameManager.Instance.PreviousScene();
         }, false, true, data);

@@ -67,7 +67,9 @@ public class PxVideoManager : MonoBehaviour, IDragHandler, IPointerDownHandler
 
     public void OnDrag(PointerEventData eventData)
     {
-        TrySkip(eventData);
+        // A drag only seeks; leaving the bar's rect while dragging does not toggle play and pause.
+        if (RectTransformUtility.RectangleContainsScreenPoint(progress.rectTransform, eventData.position))
+            TrySkip(eventData);
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -171,7 +173,7 @@ public class PxVideoManager : MonoBehaviour, IDragHandler, IPointerDownHandler
     {
         player.prepareCompleted -= OnPrepareCompleted;
         player.frame = _afterSkipTime;
-        player.Play();
+        if (!player.isPlaying) TogglePlayPause();
         LoadingScript.StopLoading();
     }
 
@@ -213,7 +215,8 @@ public class PxVideoManager : MonoBehaviour, IDragHandler, IPointerDownHandler
         SetAspectRatio();
         _isLoading = false;
         LoadingScript.StopLoading();
-        if (!player.isPlaying) player.Play();
+        // Resuming goes through TogglePlayPause so the pause overlay and icons follow.
+        if (!player.isPlaying) TogglePlayPause();
     }
 
     void CheckBeforeStopLoading()

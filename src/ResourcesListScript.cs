@@ -1,7 +1,7 @@
 /*
  * Lists teaching resources for one category and grade. Any change to either reruns
- * GetResourcesList, which shows the overlay, destroys the current tiles and requests the matching
- * list from the GameManager API client. HandleResourcesList then builds one ResourceButton per
+ * GetResourcesList, which shows the overlay and requests the matching list from the GameManager
+ * API client. HandleResourcesList then destroys the current tiles, builds one ResourceButton per
  * entry, or shows the empty marker, and finally hides the overlay.
  */
 using System.Collections;
@@ -52,10 +52,6 @@ public class ResourcesListScript : MonoBehaviour
     private IEnumerator GetResourcesList()
     {
         LoadingScript.Loading("Chargement des ressources...",this);
-        foreach (Transform child in contentHolder)
-        {
-            Destroy(child.gameObject);
-        }
         // The path gives category then grade, for example resources/2/5; HandleResourcesList runs
         // once the data arrives.
         yield return GameManager.Instance.lormelinApi.GetData("resources/" + _activeCategory + "/" + _activeGrade, HandleResourcesList, false, true, true);
@@ -63,6 +59,12 @@ public class ResourcesListScript : MonoBehaviour
     
     private void HandleResourcesList(JSONNode data)
     {
+        // Tiles are cleared when an answer comes, so a request that overlapped another leaves
+        // only one list behind.
+        foreach (Transform child in contentHolder)
+        {
+            Destroy(child.gameObject);
+        }
         if (data.Count == 0)
         {
             emptyElement.SetActive(true);

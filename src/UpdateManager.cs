@@ -68,7 +68,11 @@ public class UpdateManager : MonoBehaviour
         // formats throw here.
         _newVersion = new Version(newVersion);
         string ignoredVersion = PlayerPrefs.GetString("ignoredVersion");
-        Version version;
+        Version version = new Version(Application.version);
+
+        // Show the current version modal
+        currentVersionModal.transform.Find("Panel").Find("Text").GetComponent<Text>().text = "Version actuelle: " + version;
+
         // A version the user postponed is skipped until its stored date has passed.
         if (_newVersion.ToString() == ignoredVersion)
         {
@@ -79,11 +83,6 @@ public class UpdateManager : MonoBehaviour
             }
         }
 
-        version = new Version(Application.version);
-
-        // Show the current version modal
-        currentVersionModal.transform.Find("Panel").Find("Text").GetComponent<Text>().text = "Version actuelle: " + version;
-        
             // Equal or older versions show nothing; for app 2.3.0, version 3.0.0 is mandatory and
             // 2.4.0 is recommended.
             if (_newVersion.CompareTo(version) <= 0)

@@ -225,8 +225,11 @@ public class ActivitiesTests
                 Assert.Equal(answer, Text(reader, "Text"));
             }
             Camera("https://scan.example/short/AB12CD34");
-            Click(QrButtonScene(), "Scan");
+            var button = QrButtonScene();
+            var camera = (WebCamTexture)button.Find("Camera").GetComponent<RawImage>().texture;
+            Click(button, "Scan");
             Assert.True(Loads("VideoScene"));
+            Assert.False(camera.isPlaying);
             Assert.Equal("https://videos.example/qr_robot_sd.mp4", PlayerPrefs.GetString(P + "videoURL"));
             Assert.Equal(0, PlayerPrefs.GetInt(P + "loadQuiz"));
         }
@@ -245,6 +248,8 @@ public class ActivitiesTests
             Camera("https://shortlinks.example/short/ZZ99");
             QrAndroidScene();
             Assert.True(Shows("Code QR invalide."));
+            var feed = GameObject.Find("Frame/Feed").GetComponent<RectTransform>().sizeDelta;
+            Assert.Equal(1.2f, feed.x / feed.y, 3);
 
             Camera("https://scan.example/short/AB12CD34");
             Engine.Logs.Clear();
@@ -270,10 +275,10 @@ public class ActivitiesTests
     {
         Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", null);
         if (text == null) return;
-        var px = text == "" ? Enumerable.Repeat((byte)255, 160000).ToArray() : new ZXing.BarcodeWriterPixelData
-            { Format = ZXing.BarcodeFormat.QR_CODE, Options = new() { Width = 200, Height = 200 } }.Write(text).Pixels;
+        var px = text == "" ? Enumerable.Repeat((byte)255, 192000).ToArray() : new ZXing.BarcodeWriterPixelData
+            { Format = ZXing.BarcodeFormat.QR_CODE, Options = new() { Width = 240, Height = 200 } }.Write(text).Pixels;
         var file = Path.GetTempPath() + "cam" + Environment.ProcessId + ".tga"; // BGRA, top row first
-        File.WriteAllBytes(file, new byte[] { 0, 0, 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 200, 0, 200, 0, 32, 40 }.Concat(px).ToArray());
+        File.WriteAllBytes(file, new byte[] { 0, 0, 2, 0, 0, 0, 0, 0, 0, 0, 0, 0, 240, 0, 200, 0, 32, 40 }.Concat(px).ToArray());
         Environment.SetEnvironmentVariable("UNITY_WEBCAM_IMAGE", file);
     }
 }

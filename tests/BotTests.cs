@@ -204,7 +204,7 @@ public class BotTests
         {
             var levels = d["bot"]["missions"]["discover"]["1"][0]["levels"];
             levels[0]["level_package"] = ((string)levels[0]["level_package"]).Replace("\"MapExtra\":\"\"", "\"MapExtra\":\"zoo\"");
-            levels[1]["level_package"] = ((string)levels[1]["level_package"]).Replace("\"Top\",\"EndRow\":0", "\"Right\",\"EndRow\":1");
+            levels[1]["level_package"] = ((string)levels[1]["level_package"]).Replace("\"Top\",\"EndRow\":0", "\"Right\",\"EndRow\":1").Replace("\"DragRobot\":false", "\"DragRobot\":true");
         });
         Scenes();
         PlayerPrefs.SetString(Key, "discover");
@@ -267,7 +267,10 @@ public class BotTests
         Assert.Equal(new[] { 0, 1, 1 }, new[] { "sound", "phantom", "turbo" }.Select(n => PlayerPrefs.GetInt("lormelin_pxjr_prof_settings_" + n)));
         Click("Zone/Sound");
 
-        Run(true, "Forward");
+        T("Drag").localPosition += new Vector3(0, 160, 0); // the robot dragged a row up
+        Run(false, "Forward");
+        T("Drag").localPosition -= new Vector3(0, 160, 0);
+        Run(true);
         Assert.Equal(G.currentMissionTotalTime, GameUtility.TempStorage.Get<int>("discover-1-1"));
         Assert.True(G.currentMissionTotalTime > 2);
         Click("Success/Next");

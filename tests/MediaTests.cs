@@ -70,11 +70,15 @@ public class MediaTests
         Pointer.Click(m.playPauseButton);
         Assert.True(player.isPlaying && !play.activeSelf && !m.isPausedElement.activeSelf);
 
+        Pointer.Click(m.playPauseButton);
         Pointer.Down(m.progress.gameObject, new Vector2(25, 0));
         Assert.Equal(225, player.frame);
         Assert.True(World.Loading);
         Engine.Frames(2);
         Assert.False(World.Loading);
+        Assert.True(player.isPlaying && !play.activeSelf && !m.isPausedElement.activeSelf);
+        Pointer.Drag(m.gameObject, new Vector2(300, 0));
+        Assert.True(player.isPlaying);
         Pointer.Down(m.gameObject, new Vector2(300, 0));
         Engine.Frame();
         Assert.False(player.isPlaying);
@@ -84,12 +88,13 @@ public class MediaTests
         Assert.True(player.isPlaying);
 
         var frame = player.frame;
+        Pointer.Click(m.playPauseButton);
         Pointer.Click(m.hdButton);
         Assert.Equal(Url + "hd.mp4", player.url);
         Assert.True(m.hdButton.GetComponent<Animator>().GetBool("HdBtnState"));
         Engine.Frame();
         Assert.InRange(player.frame, frame, frame + 1);
-        Assert.True(player.isPlaying && !World.Loading);
+        Assert.True(player.isPlaying && !World.Loading && !play.activeSelf && !m.isPausedElement.activeSelf);
         Pointer.Click(m.hdButton);
         Assert.Equal(Url + "sd.mp4", player.url);
 
@@ -247,10 +252,10 @@ public class MediaTests
     {
         using var world = new World("ActivitiesListScene", d => Quiz4(d, 1, "A", "B", "C", "D"));
         PlayerPrefs.SetInt(Key + "loadQuiz", 4);
-        PlayerPrefs.SetInt(Key + "activeGrade", 1);
         UnityEngine.Random.InitState(2);
         Open(Quiz, "QuizScene");
         World.Settle();
+        Assert.Equal(new Color(0.6f, 0.255f, 0.596f, 1), Canvas.Find("Quiz").GetComponent<Image>().color); // no grade stored
         var order = "";
         for (int i = 0; i < 4; i++)
         {

@@ -53,6 +53,7 @@ namespace Bot
         private int _botCol;
         private int _endRow;
         private int _endCol;
+        private Vector3 _dragBoxStart;
         private int _repeat = 1;
         private List<Action> _actions;
         private bool _inAction;
@@ -141,6 +142,7 @@ namespace Bot
             dragBox.GetComponent<LeanSnap>().VerticalIntervalPixel = squareSize + spacing;
             dragBox.GetComponent<RectTransform>().sizeDelta = new Vector2(squareSize + spacing, squareSize + spacing);
             dragBox.localPosition = new Vector3((squareSize * _mapCols + spacing * (_mapCols + 1) - squareSize) / -2 + _botCol * (squareSize + spacing), (squareSize * _mapRows + spacing * (_mapRows + 1) - squareSize) / 2 - _botRow * (squareSize + spacing), 0);
+            _dragBoxStart = dragBox.localPosition;
             
             if (_mapCols % 2 == 0)
             {
@@ -598,7 +600,8 @@ namespace Bot
         {
             var desiredRowDifference = _endRow - _botRow;
             var desiredColDifference = _endCol - _botCol;
-            var position = bot.localPosition;
+            // A robot dragged to another cell before the run starts from that cell.
+            var position = bot.localPosition + dragBox.localPosition - _dragBoxStart;
             return Mathf.Abs(position.x - desiredColDifference * 160) <= 50 && Mathf.Abs(position.y - desiredRowDifference * -160) <= 50;
         }
 

@@ -56,6 +56,7 @@ public class GameControllerOffline : MonoBehaviour
 
     private int _endRow;
     private int _endCol;
+    private Vector3 _dragBoxStart;
 
     private List<Action> _actions;
 
@@ -157,6 +158,7 @@ public class GameControllerOffline : MonoBehaviour
         dragBox.localPosition = new Vector3(
             (squareSize * _mapCols + spacing * (_mapCols + 1) - squareSize) / -2 + _botCol * (squareSize + spacing),
             (squareSize * _mapRows + spacing * (_mapRows + 1) - squareSize) / 2 - _botRow * (squareSize + spacing), 0f);
+        _dragBoxStart = dragBox.localPosition;
 
         if (_mapCols % 2 == 0)
         {
@@ -617,7 +619,8 @@ public class GameControllerOffline : MonoBehaviour
     {
         int offsetY = _endRow - _botRow;
         int offsetX = _endCol - _botCol;
-        Vector3 currentBotPos = bot.localPosition;
+        // A robot dragged to another cell before the run starts from that cell.
+        Vector3 currentBotPos = bot.localPosition + dragBox.localPosition - _dragBoxStart;
 
         return (Mathf.Abs(currentBotPos.x - offsetX * 160) <= 50f) &&
                (Mathf.Abs(currentBotPos.y - offsetY * -160) <= 50f);

@@ -36,6 +36,8 @@ namespace QR
         {
             if (_webCamTexture != null && _webCamTexture.isPlaying)
             {
+                // The camera reports a placeholder size until its first frame arrives.
+                if (_webCamTexture.didUpdateThisFrame) AdjustAspectRatio();
                 UpdateCameraRendering();
             }
         }

@@ -19,7 +19,9 @@ namespace UnityEngine
             string.IsNullOrEmpty(ImagePath) ? Array.Empty<WebCamDevice>() : new[] { new WebCamDevice { name = "Camera" } };
 
         Color32[] _pixels;
-        int _width = 16, _height = 16;
+        int _width = 16, _height = 16, _firstFrame;
+        // As on a device, a 16×16 placeholder until the first camera frame, one frame after Play.
+        bool Ready => isPlaying && Time.frameCount >= _firstFrame;
 
         public WebCamTexture() { }
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { this.deviceName = deviceName; }
@@ -27,9 +29,9 @@ namespace UnityEngine
         public string deviceName { get; set; }
         public bool isPlaying { get; private set; }
         public int videoRotationAngle => 0;
-        public bool didUpdateThisFrame => isPlaying;
-        public override int width { get => _width; set { } }
-        public override int height { get => _height; set { } }
+        public bool didUpdateThisFrame => Ready;
+        public override int width { get => Ready ? _width : 16; set { } }
+        public override int height { get => Ready ? _height : 16; set { } }
 
         public void Play()
         {
@@ -51,10 +53,11 @@ namespace UnityEngine
                 _pixels[y * _width + x] = new Color32(d[i], d[i + 1], d[i + 2], d[i + 3]);
             }
             isPlaying = true;
+            _firstFrame = Time.frameCount + 1;
         }
 
         public void Stop() => isPlaying = false;
 
-        public Color32[] GetPixels32() => _pixels != null ? (Color32[])_pixels.Clone() : new Color32[_width * _height];
+        public Color32[] GetPixels32() => Ready ? (Color32[])_pixels.Clone() : new Color32[width * height];
     }
 }

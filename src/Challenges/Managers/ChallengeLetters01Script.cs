@@ -18,6 +18,7 @@ namespace Challenges.Managers
         private bool _isGameRunning = false;
         private GameObject _groundObject;
         private GameObject _exclamationObject;
+        private Coroutine _exclamation;
 
         private int Score { get; set; }
 
@@ -147,7 +148,9 @@ namespace Challenges.Managers
             }
             else
             {
-                StartCoroutine(ShowExclamation());
+                // A new wrong press restarts the exclamation's full second.
+                if (_exclamation != null) StopCoroutine(_exclamation);
+                _exclamation = StartCoroutine(ShowExclamation());
             }
         }
 
@@ -155,7 +158,9 @@ namespace Challenges.Managers
         {
             foreach (Transform balloon in balloonsHolder)
             {
-                if (balloon.Find("Text").GetComponent<TextMeshProUGUI>().text == letter)
+                // A balloon already hit or landed waits out its removal delay and is passed over.
+                var processed = balloon.GetComponent<BalloonProcessed>();
+                if ((processed == null || !processed.IsProcessed) && balloon.Find("Text").GetComponent<TextMeshProUGUI>().text == letter)
                 {
                     DestroyBalloon(balloon.gameObject, true);
                     return true;

@@ -28,7 +28,7 @@ namespace Quizzes.Scripts.Monos
         [SerializeField] Color timerHalfWayOutColor = Color.yellow;
         [SerializeField] Color timerAlmostOutColor = Color.red;
         [SerializeField] Color timerDefaultColor = Color.black;
-        [SerializeField] Color timerCircleDefaultColor = new Color(0f, 211f, 255f);
+        [SerializeField] Color timerCircleDefaultColor = new Color(0f, 211f / 255f, 1f);
 
         [SerializeField] TextMeshProUGUI questionNumText;
         [SerializeField] TextMeshProUGUI timerText;

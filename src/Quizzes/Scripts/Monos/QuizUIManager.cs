@@ -133,9 +133,10 @@ namespace Quizzes.Scripts.Monos
 
 				// Grades are one-based while the colour table is zero-based, so grade 7 reads
 				// LevelsColors[6].
-				badgeGrade.GetComponent<Image>().color = GameUtility.LevelsColors[activeGrade - 1];
+				if (activeGrade is >= 1 and <= 13)
+					badgeGrade.GetComponent<Image>().color = GameUtility.LevelsColors[activeGrade - 1];
 
-				// Values outside 1 to 13 keep the label already on the badge.
+				// Values outside 1 to 13 keep the colour and the label already on the badge.
 				text.text = activeGrade switch
 				{
 					1  => "CP",
