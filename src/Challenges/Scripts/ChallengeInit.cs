@@ -140,8 +140,8 @@ namespace Challenges.Scripts
 
             _timer = _hearts * 20;
 
-            progressWrapper.sizeDelta = new Vector2(_timer * 3, 10);
-            progress.sizeDelta = new Vector2(_timer * 3, 10);
+            progressWrapper.sizeDelta = new Vector2(_timer * Converter, 10);
+            progress.sizeDelta = new Vector2(_timer * Converter, 10);
         }
 
         private IEnumerator StartTimer()
@@ -159,7 +159,7 @@ namespace Challenges.Scripts
 
                 _timerText.text = _timer.ToString();
 
-                _timerProgress.GetComponent<RectTransform>().sizeDelta = new Vector2(_timer * 3, 10);
+                _timerProgress.GetComponent<RectTransform>().sizeDelta = new Vector2(_timer * Converter, 10);
                 yield return new WaitForSeconds(1f);
             }
 

@@ -281,7 +281,7 @@ namespace Quizzes.Scripts.Monos
         private IEnumerator WaitTillNextQuestion(bool repeatQuestion)
         {
             // This leaves one second for the resolution screen before the next Display.
-            yield return new WaitForSeconds(1.0f);
+            yield return new WaitForSeconds(QuizUtility.ResolutionScreenDelay);
             Display(repeatQuestion);
         }
 

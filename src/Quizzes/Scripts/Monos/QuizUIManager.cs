@@ -12,6 +12,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Quizzes.Scripts.ScriptableObjects;
+using Quizzes.Scripts.Utilities;
 using TMPro;
 
 namespace Quizzes.Scripts.Monos
@@ -230,7 +231,7 @@ namespace Quizzes.Scripts.Monos
 	
 		private IEnumerator DisplayTimedResolution()
 		{
-			yield return new WaitForSeconds(1f);
+			yield return new WaitForSeconds(QuizUtility.ResolutionScreenDelay);
 			uiElements.ResolutionScreenAnimator.SetInteger(_resStateHash, (int)ResolutionStates.Hidden);
 			uiElements.MainCanvasGroup.blocksRaycasts = true;
 		}
