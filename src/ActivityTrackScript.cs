@@ -62,9 +62,8 @@ public class ActivityTrackScript : MonoBehaviour
             _ => "Activité de découverte"
         };
 
-        var json = data["title"];
         title1.text = typeString + gradeString;
-        title2.text = json;
+        title2.text = data["title"];
 
         if (data["students"].Count == 0)
         {

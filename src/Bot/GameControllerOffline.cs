@@ -170,9 +170,8 @@ public class GameControllerOffline : MonoBehaviour
             dragBox.GetComponent<LeanSnap>().VerticalOffset = (squareSize + spacing) / 2;
         }
 
-        string str = "Map Color: ";
         Color mapColor = missionData.LevelsList[levelIndex].MapColor;
-        Debug.Log(str + mapColor.ToString());
+        Debug.Log("Map Color: " + mapColor);
 
         map.GetComponent<Image>().color = missionData.LevelsList[levelIndex].MapColor;
 

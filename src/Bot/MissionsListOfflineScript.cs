@@ -81,10 +81,8 @@ namespace Bot
 
             try
             {
-                var levelsListJson = result;
-
                 var levelsList = new List<Mission>();
-                foreach (KeyValuePair<string, JSONNode> missionKvp in levelsListJson)
+                foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     var levelsJsons = missionKvp.Value["levels"].AsArray;
                     var intWrapper = JsonUtility.FromJson<ListOfInts>("{\"values\":" + missionKvp.Value["stars"].Value + "}");

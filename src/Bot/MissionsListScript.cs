@@ -87,10 +87,8 @@ namespace Bot
 
             try
             {
-                var levelsListJson = result;
-
                 var levelsList = new List<Mission>();
-                foreach (KeyValuePair<string, JSONNode> missionKvp in levelsListJson)
+                foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     Debug.Log(missionKvp);
                     var levelsJsons = missionKvp.Value["levels"].AsArray;

@@ -100,10 +100,8 @@ namespace Bot
 
             try
             {
-                var levelsListJson = result;
-
                 var levelsList = new List<Mission>();
-                foreach (KeyValuePair<string, JSONNode> missionKvp in levelsListJson)
+                foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     var levelsJsons = missionKvp.Value["levels"].AsArray;
                     var time = missionKvp.Value["time"].AsInt;

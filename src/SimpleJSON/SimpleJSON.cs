@@ -1,6 +1,4 @@
 using System;
-#if NET_STANDARD
-#endif
 using UnityEngine;
 
 namespace SimpleJSON

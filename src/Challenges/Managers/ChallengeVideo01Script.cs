@@ -35,12 +35,12 @@ namespace Challenges.Managers
         {
             yield return GameManager.Instance.lormelinApi.GetData("mediaUrl/video/" + file, (SimpleJSON.JSONNode videoUrl) =>
             {
-                if (string.IsNullOrEmpty((string)videoUrl))
+                if (string.IsNullOrEmpty(videoUrl))
                 {
                     Notification.Show("La video demandé n'existe pas", NotificationType.Info);
                     return;
                 }
-                PlayerPrefs.SetString("lormelin_pxjr_prof_global_videoURL", (string)videoUrl);
+                PlayerPrefs.SetString("lormelin_pxjr_prof_global_videoURL", videoUrl);
                 PlayerPrefs.SetInt("lormelin_pxjr_prof_global_loadQuiz", 0);
                 GameManager.Instance.LoadScene("VideoScene");
             }, false, true, true);

@@ -4,7 +4,7 @@ namespace Quizzes.Scripts.Utilities
 {
     public static class QuizUtility
     {
-        public static string FileDir => $"{Application.dataPath}{"/Quizzes/Questions/"}";
+        public static string FileDir => $"{Application.dataPath}/Quizzes/Questions/";
 
         public const string FileName = "Q";
 
