@@ -61,9 +61,9 @@ namespace Bot
         private readonly Color _activeColor = new Color(0.5f, 0.75f, 0.5f, 1f);
         private bool _isTimer = true;
         private List<GameObject> _controlBgList;
-        private int _thisControlBgList;
+        private int _controlBgIndex;
         private Dictionary<string, Sprite> _imageDictionary;
-        private Dictionary<string, Sprite> _imageDictionary2;
+        private Dictionary<string, Sprite> _settingsImageDictionary;
         
         private Sprite[] _settingsSprites;
         private Image _imageComponentButton;
@@ -86,13 +86,13 @@ namespace Bot
             _isPhantom = GameManager.Instance.GetSetting("phantom");
             _isTurbo = GameManager.Instance.GetSetting("turbo");
             
-            _imageDictionary2 = new Dictionary<string, Sprite>();
+            _settingsImageDictionary = new Dictionary<string, Sprite>();
             
             _settingsSprites = Resources.LoadAll<Sprite>("Buttons/Side");
             
             foreach (var sprite in _settingsSprites)
             {
-                _imageDictionary2.TryAdd(sprite.name, sprite);
+                _settingsImageDictionary.TryAdd(sprite.name, sprite);
             }
             
             _imageComponentButton = settings.transform.Find("Cap").GetComponent<Image>();
@@ -168,29 +168,29 @@ namespace Bot
 
             // 生成地图
             var mapElementsList = missionData.LevelsList[levelIndex].MapElements;
-            var levelsList = missionData.LevelsList[levelIndex].MapSquares;
+            var levelMapSquares = missionData.LevelsList[levelIndex].MapSquares;
 
             var mapGridLayoutGroup = this.map.GetComponent<GridLayoutGroup>();
-            var gridLayoutGroup = mapElements.GetComponent<GridLayoutGroup>();
+            var mapElementsGridLayoutGroup = mapElements.GetComponent<GridLayoutGroup>();
 
             mapGridLayoutGroup.constraintCount = _mapCols;
             mapGridLayoutGroup.cellSize = new Vector2(squareSize, squareSize);
             mapGridLayoutGroup.spacing = new Vector2(spacing, spacing);
             
-            gridLayoutGroup.constraintCount = _mapCols;
-            gridLayoutGroup.cellSize = new Vector2(squareSize, squareSize);
-            gridLayoutGroup.spacing = new Vector2(spacing, spacing);
+            mapElementsGridLayoutGroup.constraintCount = _mapCols;
+            mapElementsGridLayoutGroup.cellSize = new Vector2(squareSize, squareSize);
+            mapElementsGridLayoutGroup.spacing = new Vector2(spacing, spacing);
             
-            var i2 = _botRow * _mapCols + _botCol;
-            for (var i = 0; i < levelsList.Count; i++)
+            var botIndex = _botRow * _mapCols + _botCol;
+            for (var i = 0; i < levelMapSquares.Count; i++)
             {
                 // Spawn MapSquare Squares
-                var obj = Instantiate(mapSquare, this.map);
+                var newMapSquare = Instantiate(mapSquare, this.map);
                 
-                var thisMapElement = levelsList[i];
-                if (!string.IsNullOrEmpty(thisMapElement) && _imageDictionary.TryGetValue(thisMapElement, out var square))
+                var thisMapSquare = levelMapSquares[i];
+                if (!string.IsNullOrEmpty(thisMapSquare) && _imageDictionary.TryGetValue(thisMapSquare, out var square))
                 {
-                    var image = obj.GetComponent<Image>();
+                    var image = newMapSquare.GetComponent<Image>();
                     if (image != null)
                     {
                         image.sprite = square;
@@ -198,17 +198,17 @@ namespace Bot
                 }
 
                 // Spawn MapElements Squares
-                var obj2 = Instantiate(mapElementSquare, mapElements);
-                if (i2 == i)
+                var newMapElementSquare = Instantiate(mapElementSquare, mapElements);
+                if (botIndex == i)
                 {
-                    obj2.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+                    newMapElementSquare.GetComponent<Image>().color = new Color(1, 1, 1, 0);
                 }
                 else
                 {
-                    var thisMapElement2 = mapElementsList[i];
-                    if (!string.IsNullOrEmpty(thisMapElement2) && _imageDictionary.TryGetValue(thisMapElement2, out var sprite))
+                    var thisMapElement = mapElementsList[i];
+                    if (!string.IsNullOrEmpty(thisMapElement) && _imageDictionary.TryGetValue(thisMapElement, out var sprite))
                     {
-                        var image = obj2.GetComponent<Image>();
+                        var image = newMapElementSquare.GetComponent<Image>();
                         if (image != null)
                         {
                             image.sprite = sprite;
@@ -216,7 +216,7 @@ namespace Bot
                     }
                     else
                     {
-                        obj2.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+                        newMapElementSquare.GetComponent<Image>().color = new Color(1, 1, 1, 0);
                     }
                 }
                 
@@ -228,13 +228,13 @@ namespace Bot
             var mapExtra = missionData.LevelsList[levelIndex].MapExtra;
             if (!string.IsNullOrEmpty(mapExtra) && _imageDictionary.TryGetValue(mapExtra, out var mapExtraSprite))
             {
-                var obj = Instantiate(mapExtraPrefab, new Vector3(0,0,0), Quaternion.identity, this.mapExtraBg);
-                var image = obj.GetComponent<Image>();
+                var newMapExtraSquare = Instantiate(mapExtraPrefab, new Vector3(0,0,0), Quaternion.identity, this.mapExtraBg);
+                var image = newMapExtraSquare.GetComponent<Image>();
                 if (image != null)
                 {
                     image.sprite = mapExtraSprite;
                 }
-                obj.transform.localPosition = new Vector3(0,0,0);
+                newMapExtraSquare.transform.localPosition = new Vector3(0,0,0);
             }
             
         }
@@ -314,34 +314,34 @@ namespace Bot
             var phantomImageName = _isPhantom ? "GhostOn" : "GhostOff";
             var turboImageName = _isTurbo ? "TurboOn" : "TurboOff";
 
-            if (string.IsNullOrEmpty(soundImageName) || !_imageDictionary2.TryGetValue(soundImageName, out var sprite1))
+            if (string.IsNullOrEmpty(soundImageName) || !_settingsImageDictionary.TryGetValue(soundImageName, out var soundSprite))
             {
                 return;
             }
             
             if (_imageComponentSound != null)
             {
-                _imageComponentSound.sprite = sprite1;
+                _imageComponentSound.sprite = soundSprite;
             }
             
-            if (string.IsNullOrEmpty(phantomImageName) || !_imageDictionary2.TryGetValue(phantomImageName, out var sprite2))
+            if (string.IsNullOrEmpty(phantomImageName) || !_settingsImageDictionary.TryGetValue(phantomImageName, out var phantomSprite))
             {
                 return;
             }
             
             if (_imageComponentGhost != null)
             {
-                _imageComponentGhost.sprite = sprite2;
+                _imageComponentGhost.sprite = phantomSprite;
             }
             
-            if (string.IsNullOrEmpty(turboImageName) || !_imageDictionary2.TryGetValue(turboImageName, out var sprite3))
+            if (string.IsNullOrEmpty(turboImageName) || !_settingsImageDictionary.TryGetValue(turboImageName, out var turboSprite))
             {
                 return;
             }
             
             if (_imageComponentTurbo != null)
             {
-                _imageComponentTurbo.sprite = sprite3;
+                _imageComponentTurbo.sprite = turboSprite;
             }
             
         }
@@ -349,11 +349,11 @@ namespace Bot
         public void UpdateSettingsButtonUI(bool isOpen)
         {
             var imageName = isOpen ? "MenuClosed" : "MenuOpen";
-            if (!string.IsNullOrEmpty(imageName) && _imageDictionary2.TryGetValue(imageName, out var sprite1))
+            if (!string.IsNullOrEmpty(imageName) && _settingsImageDictionary.TryGetValue(imageName, out var sprite))
             {
                 if (_imageComponentButton != null)
                 {
-                    _imageComponentButton.sprite = sprite1;
+                    _imageComponentButton.sprite = sprite;
                 }
             }
         }
@@ -383,16 +383,16 @@ namespace Bot
             
             for (var thisRepeat = 0; thisRepeat < _repeat; thisRepeat++)
             {
-                _thisControlBgList = 0;
+                _controlBgIndex = 0;
                 foreach (var action in _actions)
                 {
                     AudioManager.Instance.PlaySound("BotSFX");
                     
                     var speedFactor = _isTurbo ? 3 * distance : distance;
                     
-                    if(0 <= _thisControlBgList && _controlBgList.Count > _thisControlBgList)
+                    if(0 <= _controlBgIndex && _controlBgList.Count > _controlBgIndex)
                     {
-                        _controlBgList[_thisControlBgList].GetComponent<Image>().color = _activeColor;
+                        _controlBgList[_controlBgIndex].GetComponent<Image>().color = _activeColor;
                     }
                     
                     var direction = (Vector3)(action == Action.Forward ? Vector2.up : Vector2.down);
@@ -477,12 +477,12 @@ namespace Bot
                         yield return new WaitForSeconds(1f);
                     }
                     
-                    if(0 <= _thisControlBgList && _controlBgList.Count > _thisControlBgList)
+                    if(0 <= _controlBgIndex && _controlBgList.Count > _controlBgIndex)
                     {
-                        _controlBgList[_thisControlBgList].GetComponent<Image>().color = _color;
+                        _controlBgList[_controlBgIndex].GetComponent<Image>().color = _color;
                     }
                     
-                    _thisControlBgList++;
+                    _controlBgIndex++;
                 }
             }
 
@@ -520,9 +520,9 @@ namespace Bot
             LoadingScript.StopLoading();
         }
 
-        private void HandlePostMissionData(bool obj)
+        private void HandlePostMissionData(bool success)
         {
-            if (!obj)
+            if (!success)
             {
                 Debug.LogError("Failed to post mission data");
             }

@@ -68,13 +68,13 @@ public class GameControllerOffline : MonoBehaviour
 
 
     private List<GameObject> _controlBgList;
-    private int _thisControlBgList;
+    private int _controlBgIndex;
 
     //Add All Map Square Images 
     private Dictionary<string, Sprite> _imageDictionary;
 
     //Add Setting Images
-    private Dictionary<string, Sprite> _imageDictionary2;
+    private Dictionary<string, Sprite> _settingsImageDictionary;
     private Sprite[] _settingsSprites;
     private Image _imageComponentButton;
     private Image _imageComponentSound;
@@ -100,11 +100,11 @@ public class GameControllerOffline : MonoBehaviour
         _isTurbo = GameManager.Instance.GetSetting("turbo");
 
         //Setting Sprites
-        _imageDictionary2 = new Dictionary<string, Sprite>();
+        _settingsImageDictionary = new Dictionary<string, Sprite>();
         _settingsSprites = Resources.LoadAll<Sprite>("Buttons/Side");
         foreach (Sprite thisSprite in _settingsSprites)
         {
-            _imageDictionary2.TryAdd(thisSprite.name, thisSprite);
+            _settingsImageDictionary.TryAdd(thisSprite.name, thisSprite);
         }
 
         //Setting Sprites Components
@@ -252,10 +252,10 @@ public class GameControllerOffline : MonoBehaviour
         GameObject newMapExtraSquare = Instantiate(mapExtraPrefab, new Vector3(0, 0, 0),
             Quaternion.identity, mapExtraBg);
         // Set Map Extra Sprite
-        Image imageComponent2 = newMapExtraSquare.GetComponent<Image>();
-        if (imageComponent2 != null)
+        Image mapExtraImageComponent = newMapExtraSquare.GetComponent<Image>();
+        if (mapExtraImageComponent != null)
         {
-            imageComponent2.sprite = mapExtraSprite;
+            mapExtraImageComponent.sprite = mapExtraSprite;
         }
 
         newMapExtraSquare.transform.localPosition = new Vector3(0, 0, 0);
@@ -341,7 +341,7 @@ public class GameControllerOffline : MonoBehaviour
         string newSpriteNameTurbo = _isTurbo ? "TurboOn" : "TurboOff";
 
         if (string.IsNullOrEmpty(newSpriteNameSound) ||
-            !_imageDictionary2.TryGetValue(newSpriteNameSound, out Sprite newSpriteSound))
+            !_settingsImageDictionary.TryGetValue(newSpriteNameSound, out Sprite newSpriteSound))
             return;
 
         if (_imageComponentSound != null)
@@ -350,7 +350,7 @@ public class GameControllerOffline : MonoBehaviour
         }
 
         if (string.IsNullOrEmpty(newSpriteNameGhost) ||
-            !_imageDictionary2.TryGetValue(newSpriteNameGhost, out Sprite newSpriteGhost))
+            !_settingsImageDictionary.TryGetValue(newSpriteNameGhost, out Sprite newSpriteGhost))
             return;
 
         if (_imageComponentGhost != null)
@@ -359,7 +359,7 @@ public class GameControllerOffline : MonoBehaviour
         }
 
         if (string.IsNullOrEmpty(newSpriteNameTurbo) ||
-            !_imageDictionary2.TryGetValue(newSpriteNameTurbo, out Sprite newSpriteTurbo))
+            !_settingsImageDictionary.TryGetValue(newSpriteNameTurbo, out Sprite newSpriteTurbo))
             return;
 
         if (_imageComponentTurbo != null)
@@ -372,7 +372,7 @@ public class GameControllerOffline : MonoBehaviour
     {
         string newSpriteNameSettingButton = isOpen ? "MenuClosed" : "MenuOpen";
         if (!string.IsNullOrEmpty(newSpriteNameSettingButton) &&
-            _imageDictionary2.TryGetValue(newSpriteNameSettingButton, out Sprite newSpriteSettingButton))
+            _settingsImageDictionary.TryGetValue(newSpriteNameSettingButton, out Sprite newSpriteSettingButton))
         {
             if (_imageComponentButton != null)
             {
@@ -408,16 +408,16 @@ public class GameControllerOffline : MonoBehaviour
 
         for (var i = 0; i < _repeat; i++)
         {
-            _thisControlBgList = 0;
+            _controlBgIndex = 0;
             foreach (Action action in _actions)
             {
                 AudioManager.Instance.PlaySound("BotSFX");
 
                 float speedFactor = _isTurbo ? 3f * distance : distance;
 
-                if ((0 <= _thisControlBgList) && (_controlBgList.Count > _thisControlBgList))
+                if ((0 <= _controlBgIndex) && (_controlBgList.Count > _controlBgIndex))
                 {
-                    _controlBgList[_thisControlBgList].GetComponent<Image>().color = _activeColor;
+                    _controlBgList[_controlBgIndex].GetComponent<Image>().color = _activeColor;
                 }
 
                 Vector3 direction = action == Action.Forward ? Vector2.up : Vector2.down;
@@ -517,12 +517,12 @@ public class GameControllerOffline : MonoBehaviour
                     yield return new WaitForSeconds(1f);
                 }
                 
-                if ((0 <= _thisControlBgList) && (_controlBgList.Count > _thisControlBgList))
+                if ((0 <= _controlBgIndex) && (_controlBgList.Count > _controlBgIndex))
                 {
-                    _controlBgList[_thisControlBgList].GetComponent<Image>().color = _color;
+                    _controlBgList[_controlBgIndex].GetComponent<Image>().color = _color;
                 }
 
-                _thisControlBgList++;
+                _controlBgIndex++;
             }
         }
 
