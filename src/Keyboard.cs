@@ -10,19 +10,19 @@ public class Keyboard : MonoBehaviour
     public GameObject buttonPrefab;
 
 
-    private readonly string[] _buttons1 = new[]
+    private readonly string[] _numsLettersButtons = new[]
     {
         "1", "2", "3", "4", "5", "6", "7", "8", "9", "0",
         "A", "Z", "E", "R", "T", "Y", "U", "I", "O", "P",
         "Q", "S", "D", "F", "G", "H", "J", "K", "L", "M"
     };
 
-    private readonly string[] _buttons2 = new[]
+    private readonly string[] _lettersButtons = new[]
     {
         "W", "X", "C", "V", "B", "N"
     };
 
-    private readonly string[] _buttons3 = new[]
+    private readonly string[] _specialButtons = new[]
     {
         "@", "#", "$", "ç", "!", "?", ":", ";",
         ".", ",", "(", ")", "-", "_", "+", "=", "*", "/", "%"
@@ -31,43 +31,43 @@ public class Keyboard : MonoBehaviour
     private bool _isPasswordFocused;
     private bool _isSpecial;
 
-    private Transform _keyboard1, _keyboard2, _keyboard3;
+    private Transform _numsLettersKeyboard, _lettersKeyboard, _specialKeyboard;
 
     void Start()
     {
-        _keyboard1 = transform.Find("nums_letters");
-        _keyboard2 = transform.Find("letters");
-        _keyboard3 = transform.Find("special");
+        _numsLettersKeyboard = transform.Find("nums_letters");
+        _lettersKeyboard = transform.Find("letters");
+        _specialKeyboard = transform.Find("special");
 
         CreateKeyboard();
     }
 
     private void CreateKeyboard()
     {
-        foreach (var button in _buttons1)
+        foreach (var button in _numsLettersButtons)
         {
-            var go = Instantiate(buttonPrefab, _keyboard1);
+            var go = Instantiate(buttonPrefab, _numsLettersKeyboard);
             go.GetComponentInChildren<Text>().text = button;
             go.GetComponent<LeanButton>().OnClick.AddListener(() => AddTextToInput(button));
         }
 
-        foreach (var button in _buttons2)
+        foreach (var button in _lettersButtons)
         {
-            var go = Instantiate(buttonPrefab, _keyboard2);
+            var go = Instantiate(buttonPrefab, _lettersKeyboard);
             go.GetComponentInChildren<Text>().text = button;
             go.GetComponent<LeanButton>().OnClick.AddListener(() => AddTextToInput(button));
         }
 
-        foreach (var button in _buttons3)
+        foreach (var button in _specialButtons)
         {
-            var go = Instantiate(buttonPrefab, _keyboard3);
+            var go = Instantiate(buttonPrefab, _specialKeyboard);
             go.GetComponentInChildren<Text>().text = button;
             go.GetComponent<LeanButton>().OnClick.AddListener(() => AddTextToInput(button));
         }
 
-        _keyboard1.gameObject.SetActive(true);
-        _keyboard2.gameObject.SetActive(true);
-        _keyboard3.gameObject.SetActive(false);
+        _numsLettersKeyboard.gameObject.SetActive(true);
+        _lettersKeyboard.gameObject.SetActive(true);
+        _specialKeyboard.gameObject.SetActive(false);
     }
 
     public void SelectUsernameInputField()
@@ -83,9 +83,9 @@ public class Keyboard : MonoBehaviour
     public void ToggleSpecial()
     {
         _isSpecial = !_isSpecial;
-        _keyboard1.gameObject.SetActive(!_isSpecial);
-        _keyboard2.gameObject.SetActive(!_isSpecial);
-        _keyboard3.gameObject.SetActive(_isSpecial);
+        _numsLettersKeyboard.gameObject.SetActive(!_isSpecial);
+        _lettersKeyboard.gameObject.SetActive(!_isSpecial);
+        _specialKeyboard.gameObject.SetActive(_isSpecial);
     }
 
     public void AddSpace()

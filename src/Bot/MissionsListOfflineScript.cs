@@ -81,7 +81,7 @@ namespace Bot
 
             try
             {
-                var levelsList = new List<Mission>();
+                var missionsList = new List<Mission>();
                 foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     var levelsJsons = missionKvp.Value["levels"].AsArray;
@@ -127,10 +127,10 @@ namespace Bot
 
                     instance.GetComponent<MissionButtonOffline>().SetMission(mission, _type, time);
 
-                    levelsList.Add(mission);
+                    missionsList.Add(mission);
                 }
 
-                if (levelsList.Count > 0)
+                if (missionsList.Count > 0)
                 {
                     levelsEmpty.SetActive(false);
                 }

@@ -87,7 +87,7 @@ namespace Bot
 
             try
             {
-                var levelsList = new List<Mission>();
+                var missionsList = new List<Mission>();
                 foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     Debug.Log(missionKvp);
@@ -134,10 +134,10 @@ namespace Bot
 
                     instance.GetComponent<MissionButton>().SetMission(mission, _type, time);
 
-                    levelsList.Add(mission);
+                    missionsList.Add(mission);
                 }
 
-                if (levelsList.Count > 0)
+                if (missionsList.Count > 0)
                 {
                     levelsEmpty.SetActive(false);
                 }

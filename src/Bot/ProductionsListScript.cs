@@ -100,7 +100,7 @@ namespace Bot
 
             try
             {
-                var levelsList = new List<Mission>();
+                var missionsList = new List<Mission>();
                 foreach (KeyValuePair<string, JSONNode> missionKvp in result)
                 {
                     var levelsJsons = missionKvp.Value["levels"].AsArray;
@@ -145,10 +145,10 @@ namespace Bot
                     var instance = Instantiate(buttonPrefab, canvas);
                     instance.GetComponent<MissionCard>().SetMission(mission, _type, modal, time);
 
-                    levelsList.Add(mission);
+                    missionsList.Add(mission);
                 }
 
-                if (levelsList.Count > 0)
+                if (missionsList.Count > 0)
                 {
                     levelsEmpty.SetActive(false);
                 }

@@ -402,8 +402,8 @@ namespace Quizzes.Scripts.Monos
         {
             for (int i = 0; i < num; i++)
             {
-                var questionNum = Instantiate(questionsPathPrefab, questionsPath);
-                _pathQuestions.Add(questionNum);
+                var pathQuestion = Instantiate(questionsPathPrefab, questionsPath);
+                _pathQuestions.Add(pathQuestion);
             }
         }
 

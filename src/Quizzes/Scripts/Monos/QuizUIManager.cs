@@ -177,9 +177,9 @@ namespace Quizzes.Scripts.Monos
 		{
 			// One answer with a non-empty image is enough to switch the whole question to the
 			// picture layout.
-			var isAnswer2 = question.answers.Any(answer => !string.IsNullOrEmpty(answer.image));
+			var hasPictureAnswers = question.answers.Any(answer => !string.IsNullOrEmpty(answer.image));
 			
-			if (isAnswer2)
+			if (hasPictureAnswers)
 			{
 				uiElements.MainCanvas.Find("Quiz").gameObject.SetActive(false);
 				uiElements.MainCanvas.Find("Image").gameObject.SetActive(false);
@@ -200,7 +200,7 @@ namespace Quizzes.Scripts.Monos
 				await GameUtility.LoadImageAsync("Quizzes/Images/", question.questionImage, uiElements.QuizImageFull.transform.Find("QuestionImage").GetComponent<Image>(), "");
 			}
 
-			CreateAnswers(question, isAnswer2);
+			CreateAnswers(question, hasPictureAnswers);
 		}
 		
 	
@@ -318,7 +318,7 @@ namespace Quizzes.Scripts.Monos
 			}
 		}
 		
-		private void CreateAnswers(Question question, bool isAnswer2 = false)
+		private void CreateAnswers(Question question, bool hasPictureAnswers = false)
 		{
 			EraseAnswers();
 
@@ -335,24 +335,24 @@ namespace Quizzes.Scripts.Monos
 				(mixedAnswers[k], mixedAnswers[n]) = (mixedAnswers[n], mixedAnswers[k]);
 			}
 
-			if (isAnswer2)
+			if (hasPictureAnswers)
 			{
-				foreach (var anwerCopy in mixedAnswers)
+				foreach (var answerIndex in mixedAnswers)
 				{
-					var ansaw = Instantiate(answer2Prefab, uiElements.Answers2ContentArea);
+					var answer = Instantiate(answer2Prefab, uiElements.Answers2ContentArea);
 					// The original index is passed along, so the answer keeps its place in
 					// question.answers even though its position on screen is shuffled.
-					ansaw.UpdateData(question.answers[anwerCopy].info, anwerCopy, question.answers[anwerCopy].image);
-					_currentAnswers.Add(ansaw);
+					answer.UpdateData(question.answers[answerIndex].info, answerIndex, question.answers[answerIndex].image);
+					_currentAnswers.Add(answer);
 				}
 			} else
 			{
-				foreach (var anwerCopy in mixedAnswers)
+				foreach (var answerIndex in mixedAnswers)
 				{
-					var ans = Instantiate(answerPrefab, uiElements.AnswersContentArea);
+					var answer = Instantiate(answerPrefab, uiElements.AnswersContentArea);
 					// Text answers get an empty image name.
-					ans.UpdateData(question.answers[anwerCopy].info, anwerCopy, "");
-					_currentAnswers.Add(ans);
+					answer.UpdateData(question.answers[answerIndex].info, answerIndex, "");
+					_currentAnswers.Add(answer);
 				}
 			}
 			
@@ -360,9 +360,9 @@ namespace Quizzes.Scripts.Monos
 
 		private void EraseAnswers()
 		{
-			foreach (var t in _currentAnswers)
+			foreach (var answer in _currentAnswers)
 			{
-				Destroy(t.gameObject);
+				Destroy(answer.gameObject);
 			}
 
 			_currentAnswers.Clear();
