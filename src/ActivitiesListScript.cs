@@ -68,10 +68,10 @@ public class ActivitiesListScript : MonoBehaviour
         else
         {
             GameObject.Find("empty").SetActive(false);
-            foreach (var obj in data)
+            foreach (var pair in data)
             {
                 var activity = Instantiate(activityPrefab, contentHolder);
-                activity.GetComponent<ActivityButton>().SetActivity(obj.Value, count);
+                activity.GetComponent<ActivityButton>().SetActivity(pair.Value, count);
                 count++;
             }
         }

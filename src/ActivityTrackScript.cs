@@ -72,10 +72,10 @@ public class ActivityTrackScript : MonoBehaviour
         else
         {
             contentHolder.Find("empty").gameObject.SetActive(false);
-            foreach (var obj in data["students"])
+            foreach (var pair in data["students"])
             {
                 var student = Instantiate(activityTrackPrefab, contentHolder);
-                student.GetComponent<ActivityStudentElement>().SetStudent(obj.Value);
+                student.GetComponent<ActivityStudentElement>().SetStudent(pair.Value);
             }
         }
 

@@ -84,11 +84,11 @@ public class Login : MonoBehaviour
         LoadingScript.StopLoading();
     }
 
-    private void HandleLoginData(JSONNode obj)
+    private void HandleLoginData(JSONNode data)
     {
-        JSONNode token = obj["token"] ?? "";
-        JSONNode grade = obj["grade"] ?? 0;
-        JSONNode name = obj["name"] ?? 0;
+        JSONNode token = data["token"] ?? "";
+        JSONNode grade = data["grade"] ?? 0;
+        JSONNode name = data["name"] ?? 0;
 
         if (string.IsNullOrEmpty(token) || token == "error")
         {

@@ -181,24 +181,24 @@ public class PxVideoManager : MonoBehaviour, IDragHandler, IPointerDownHandler
     {
         float width = player.width;
         float height = player.height;
-        float aspecRatio = width / height;
-        RectTransform rectTransform = player2.GetComponent<RectTransform>();
-        RectTransform playerRectTransform = canvas.GetComponent<RectTransform>();
-        if (rectTransform == null) return;
+        float aspectRatio = width / height;
+        RectTransform videoRectTransform = player2.GetComponent<RectTransform>();
+        RectTransform canvasRectTransform = canvas.GetComponent<RectTransform>();
+        if (videoRectTransform == null) return;
         // Calculate the new size based on the aspect ratio and target size
-        float targetAspecRatio = playerRectTransform.rect.width / playerRectTransform.rect.height;
+        float targetAspectRatio = canvasRectTransform.rect.width / canvasRectTransform.rect.height;
 
         // A 1920×1080 clip (1.78) in a 1000×1000 canvas (1.0) gets 1000×562.5; a 4:3 clip in a
         // 2000×1000 canvas gets about 1333×1000.
-        if (aspecRatio > targetAspecRatio)
+        if (aspectRatio > targetAspectRatio)
         {
-            float newHeight = playerRectTransform.rect.height * targetAspecRatio / aspecRatio;
-            rectTransform.sizeDelta = new Vector2(playerRectTransform.rect.width, newHeight);
+            float newHeight = canvasRectTransform.rect.height * targetAspectRatio / aspectRatio;
+            videoRectTransform.sizeDelta = new Vector2(canvasRectTransform.rect.width, newHeight);
         }
         else
         {
-            float newWidth = playerRectTransform.rect.width * aspecRatio / targetAspecRatio;
-            rectTransform.sizeDelta = new Vector2(newWidth, playerRectTransform.rect.height);
+            float newWidth = canvasRectTransform.rect.width * aspectRatio / targetAspectRatio;
+            videoRectTransform.sizeDelta = new Vector2(newWidth, canvasRectTransform.rect.height);
 
         }
     }

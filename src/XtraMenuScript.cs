@@ -37,8 +37,8 @@ public class XtraMenuScript: MonoBehaviour {
     {
         // The quit window is found by the path Settings_Help/Canvas/Modal (Quit), so renaming any
         // of those objects breaks this lookup.
-        var Modal = GameObject.Find("Settings_Help").transform.Find("Canvas").Find("Modal (Quit)").GetComponent<LeanWindow>();
-        Modal.TurnOn();
+        var modal = GameObject.Find("Settings_Help").transform.Find("Canvas").Find("Modal (Quit)").GetComponent<LeanWindow>();
+        modal.TurnOn();
     }
 
     public void QuitTheGame()

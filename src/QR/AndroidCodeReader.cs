@@ -116,12 +116,12 @@ namespace QR
             {
                 float videoRatio = (float)_webCamTexture.width / _webCamTexture.height;
                 
-                var canvasRectTransform = cameraFeed.rectTransform;
+                var feedRectTransform = cameraFeed.rectTransform;
                 
-                float canvasHeight = canvasRectTransform.parent.GetComponent<RectTransform>().rect.height;
-                float canvasWidth = canvasHeight * videoRatio;
+                float feedHeight = feedRectTransform.parent.GetComponent<RectTransform>().rect.height;
+                float feedWidth = feedHeight * videoRatio;
                 
-                canvasRectTransform.sizeDelta = new Vector2(canvasWidth, canvasHeight);
+                feedRectTransform.sizeDelta = new Vector2(feedWidth, feedHeight);
             }
         }
 

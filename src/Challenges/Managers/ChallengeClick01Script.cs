@@ -131,11 +131,11 @@ namespace Challenges.Managers
 
         private void ReplaceSquare(int id)
         {
-            var balloon = balloonsHolder.GetChild(id);
+            var square = balloonsHolder.GetChild(id);
             var code = Random.Range(0, _maxSquare - 1);
-            balloon.transform.Find("Cap").GetComponent<Image>().color = ChallengeUtility.Colors[code];
-            balloon.transform.Find("Active").GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
-            balloon.GetComponent<SquareScript>().code = code;
+            square.transform.Find("Cap").GetComponent<Image>().color = ChallengeUtility.Colors[code];
+            square.transform.Find("Active").GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
+            square.GetComponent<SquareScript>().code = code;
         }
 
         public int GameOver()

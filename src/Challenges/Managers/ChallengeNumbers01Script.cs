@@ -160,8 +160,8 @@ namespace Challenges.Managers
 
         bool IsTouchingBasket(Collider2D fruitCollider)
         {
-            Collider2D groundCollider = _basketObject.GetComponent<Collider2D>();
-            return fruitCollider.IsTouching(groundCollider);
+            Collider2D basketCollider = _basketObject.GetComponent<Collider2D>();
+            return fruitCollider.IsTouching(basketCollider);
         }
 
         float? TheNumberPressed()
